@@ -1,7 +1,6 @@
 using CMTimeManaged;
 using GSTTimeLinePlayer.ViewModel;
 using System.Collections.Generic;
-using System.Linq;
 using Xunit;
 
 namespace GSTTimeLinePlayer.Tests
