@@ -459,8 +459,11 @@ namespace GSTTimeLinePlayer.ViewModel
             }
 
             Uri result;
-            // The media path must be an absolute URI. Otherwise TryCreate leaves result null.
-            Uri.TryCreate(segmentMedia.FirstMediaPath, UriKind.Absolute, out result);
+            // The media path must be an absolute URI. Otherwise the segment is not loaded.
+            if (!Uri.TryCreate(segmentMedia.FirstMediaPath, UriKind.Absolute, out result))
+            {
+                return;
+            }
             Int32 r = playerHost.LoadMedia(result.AbsoluteUri);
 
             // following line must be executed or audio won't play...
@@ -885,8 +888,8 @@ namespace GSTTimeLinePlayer.ViewModel
         }
 
         /// <summary>
-        /// Handlers are removed only when disposing is true. The finalizer just marks the object
-        /// disposed.
+        /// Handlers are removed and the position timer is stopped only when disposing is true.
+        /// The finalizer just marks the object disposed.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -907,6 +910,7 @@ namespace GSTTimeLinePlayer.ViewModel
                     Messenger.Default.Unregister<TimelineControl.Messages.SyncStateChanged>(this, m_Project, HandleSyncState);
                     // Unlike the other four, this unregister passes no token.
                     Messenger.Default.Unregister<TimelineControl.Messages.TwoUpModeChangingMessage>(this, HandleTwoUpMode);
+                    m_TimelinePositionUpdateTimer.Stop();
                 }
                 disposed = true;
             }
