@@ -185,7 +185,7 @@ namespace GSTTimeLinePlayer.ViewModel
             // reach this player.
             Messenger.Default.Register<TrackSelectMessage>(this, project, HandleTrackSelectMessage);
             Messenger.Default.Register<TimelinePositionChanged>(this, project, HandlePositionChangedMessage);
-            Messenger.Default.Register<TimelinePositionDetailMessage>(this, project, HandlePositionChanged2Message);
+            Messenger.Default.Register<TimelinePositionDetailMessage>(this, project, HandlePositionDetailMessage);
             Messenger.Default.Register<SyncStateChanged>(this, project, HandleSyncState);
             Messenger.Default.Register<TwoUpModeChangingMessage>(this, project, HandleTwoUpMode);
 
@@ -690,7 +690,7 @@ namespace GSTTimeLinePlayer.ViewModel
         /// Messages sent by this player are ignored, so positions reported from the timer do not
         /// loop back into a seek.
         /// </summary>
-        private void HandlePositionChanged2Message(TimelineControl.Messages.TimelinePositionDetailMessage msg)
+        private void HandlePositionDetailMessage(TimelineControl.Messages.TimelinePositionDetailMessage msg)
         {
 	        if (msg.PositionDetail.Sender != this)
 	        {
@@ -906,7 +906,7 @@ namespace GSTTimeLinePlayer.ViewModel
 
                     Messenger.Default.Unregister<TimelineControl.Messages.TrackSelectMessage>(this, m_Project, HandleTrackSelectMessage);
                     Messenger.Default.Unregister<TimelineControl.Messages.TimelinePositionChanged>(this, m_Project, HandlePositionChangedMessage);
-                    Messenger.Default.Unregister<TimelineControl.Messages.TimelinePositionDetailMessage>(this, m_Project, HandlePositionChanged2Message);
+                    Messenger.Default.Unregister<TimelineControl.Messages.TimelinePositionDetailMessage>(this, m_Project, HandlePositionDetailMessage);
                     Messenger.Default.Unregister<TimelineControl.Messages.SyncStateChanged>(this, m_Project, HandleSyncState);
                     // Unlike the other four, this unregister passes no token.
                     Messenger.Default.Unregister<TimelineControl.Messages.TwoUpModeChangingMessage>(this, HandleTwoUpMode);
