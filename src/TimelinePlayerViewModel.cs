@@ -68,7 +68,7 @@ namespace GSTTimeLinePlayer.ViewModel
             {
                 // End in seconds = start value/timescale + duration value/timescale. For example,
                 // 3000/1000 + 1500/1000 gives 4.5.
-                return ((double)_startTime.value / (double)_startTime.timescale) + ((double)duration.value / (double)_duration.timescale);
+                return ((double)_startTime.value / _startTime.timescale) + ((double)duration.value / _duration.timescale);
             }
         }
         /// <summary>
@@ -294,15 +294,12 @@ namespace GSTTimeLinePlayer.ViewModel
 
         public override void playFaster()
         {
-            double nextSpeed = m_SpeedTable.getNextSpeed(currentPlaySpeed);
-
-            currentPlaySpeed = nextSpeed;
+            currentPlaySpeed = m_SpeedTable.getNextSpeed(currentPlaySpeed);
         }
 
         public override void playSlower()
         {
-            double nextSpeed = m_SpeedTable.getPrevSpeed(currentPlaySpeed);
-            currentPlaySpeed = nextSpeed;
+            currentPlaySpeed = m_SpeedTable.getPrevSpeed(currentPlaySpeed);
         }
 
         private void ResetPlayer()
@@ -464,7 +461,7 @@ namespace GSTTimeLinePlayer.ViewModel
             {
                 return;
             }
-            Int32 r = playerHost.LoadMedia(result.AbsoluteUri);
+            playerHost.LoadMedia(result.AbsoluteUri);
 
             // following line must be executed or audio won't play...
             playerHost.Ready();
@@ -797,11 +794,9 @@ namespace GSTTimeLinePlayer.ViewModel
 
         private void HandleTrackSelectMessage(TimelineControl.Messages.TrackSelectMessage msg)
         {
-            Int64 t = msg.TrackSelected;
-
             // The same track and display as last time are ignored, so repeated selections do not
             // pause playback again.
-            if ((t == this.lastTrackSelected) && (msg.Display == this.lastDisplaySelected))
+            if ((msg.TrackSelected == this.lastTrackSelected) && (msg.Display == this.lastDisplaySelected))
             {
                 // ignore this message
                 return;
