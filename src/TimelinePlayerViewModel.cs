@@ -455,13 +455,13 @@ namespace GSTTimeLinePlayer.ViewModel
                 return;
             }
 
-            Uri result;
+            Uri mediaUri;
             // The media path must be an absolute URI. Otherwise the segment is not loaded.
-            if (!Uri.TryCreate(segmentMedia.FirstMediaPath, UriKind.Absolute, out result))
+            if (!Uri.TryCreate(segmentMedia.FirstMediaPath, UriKind.Absolute, out mediaUri))
             {
                 return;
             }
-            playerHost.LoadMedia(result.AbsoluteUri);
+            playerHost.LoadMedia(mediaUri.AbsoluteUri);
 
             // following line must be executed or audio won't play...
             playerHost.Ready();
